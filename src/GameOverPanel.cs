@@ -23,9 +23,13 @@ public class GameOverPanel : MonoBehaviour, IUnityAdsListener
         backSelectLevelBtn.onClick.AddListener(OnBackSelectLevelClick);
         rePlayBtn.onClick.AddListener(OnRePlayClick);
         continueBtn.onClick.AddListener(OnContinueBtnClick);
-        // Registered on each Start and never removed, so callbacks from ads shown elsewhere also
-        // land in this panel.
         Advertisement.AddListener(this);
+    }
+
+    void OnDestroy()
+    {
+        // Unregisters so Unity Ads stops calling back into a destroyed panel.
+        Advertisement.RemoveListener(this);
     }
 
     /// <summary>
@@ -106,11 +110,15 @@ public class GameOverPanel : MonoBehaviour, IUnityAdsListener
     }
 
     /// <summary>
-    /// Reloads the placement so the next show can be ready; finished, skipped and failed all go on
-    /// the same way.
+    /// Acts only on its own ad. Reloads the placement so the next show can be ready; finished,
+    /// skipped and failed all go on the same way.
     /// </summary>
     public void OnUnityAdsDidFinish(string placementId, ShowResult showResult)
     {
+        if (placementId != "rewardedVideo")
+        {
+            return;
+        }
         Advertisement.Load(placementId);
         if (showResult == ShowResult.Finished)
         {
@@ -131,8 +139,8 @@ public class GameOverPanel : MonoBehaviour, IUnityAdsListener
     {
         Close();
         Debug.LogError(11111111);
-        // Next level is currentLevel + 1 without a check against MapCount.
-        if (CurrentAdsCallBackType == AdsTyep.nextLevel)
+        // On the last level, continue goes back to the list as the back button does.
+        if (CurrentAdsCallBackType == AdsTyep.nextLevel && GamePanel.It.currentLevel < AllMapData.It.MapCount())
         {
             GamePanel.It.Close();
             GamePanel.It.OpenLevel(GamePanel.It.currentLevel + 1);

@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using DG.Tweening;
+using DigitalRubyShared;
 using UnityEngine;
 using UnityEngine.Advertisements;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static AllMapData;
 
@@ -35,12 +38,19 @@ public class GamePanel : MonoBehaviour
     public enum GameType
     {
         Normal,
-        Custom
+        Custom,
+        Time
     }
     Tweener currentMoveItemTween;
+    SwipeGestureRecognizer swipe;
     private void Awake()
     {
         It = this;
+    }
+
+    private void OnDestroy()
+    {
+        FingersScript.Instance.RemoveGesture(swipe);
     }
 
     private void Start()
@@ -54,6 +64,25 @@ public class GamePanel : MonoBehaviour
         GameSceneManager.ClosePanelAnim(pauseBtnsPanel,null, 0);
         GlobalAudioPlayer.PlayMusic("music_ingame");
         DragTipsItem.gameObject.SetActive(false);
+        // A swipe slides the movable pipe under its start point.
+        swipe = new SwipeGestureRecognizer();
+        swipe.StateUpdated += OnSwipe;
+        FingersScript.Instance.AddGesture(swipe);
+    }
+
+    void OnSwipe(GestureRecognizer gesture)
+    {
+        if (gesture.State == GestureRecognizerState.Ended)
+        {
+            var eventData = new PointerEventData(EventSystem.current);
+            eventData.position = new Vector2(swipe.StartFocusX, swipe.StartFocusY);
+            var raycastResults = new List<RaycastResult>();
+            EventSystem.current.RaycastAll(eventData, raycastResults);
+            if (raycastResults.Count > 0 && raycastResults[0].gameObject.GetComponent<ItemNew>() != null)
+            {
+                raycastResults[0].gameObject.GetComponent<ItemNew>().MoveDir(swipe.EndDirection);
+            }
+        }
     }
 
     public void Close()

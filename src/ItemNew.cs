@@ -8,7 +8,7 @@ using UnityEngine.U2D;
 using UnityEngine.UI;
 using Image = UnityEngine.UI.Image;
 
-public class ItemNew : MonoBehaviour, IPointerClickHandler, IEventSystemHandler
+public class ItemNew : MonoBehaviour, IPointerClickHandler, IEventSystemHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     [SerializeField]
     private Image icon;
