@@ -130,11 +130,11 @@ namespace UnityEngine.Advertisements
                 }
                 if (initialized)
                 {
-                    Run(() => options.loadCallback?.Invoke());
+                    Engine.Guard(() => options.loadCallback?.Invoke());
                 }
                 else
                 {
-                    Run(() => options.errorCallback?.Invoke("Unity Ads is not initialized"));
+                    Engine.Guard(() => options.errorCallback?.Invoke("Unity Ads is not initialized"));
                 }
             }
             if (playing != null && Time.time >= playingUntil)
@@ -178,20 +178,7 @@ namespace UnityEngine.Advertisements
         {
             foreach (IUnityAdsListener listener in listeners.ToArray())
             {
-                Run(() => call(listener));
-            }
-        }
-
-        // A callback that throws is logged, and the others still run.
-        static void Run(System.Action action)
-        {
-            try
-            {
-                action();
-            }
-            catch (System.Exception e)
-            {
-                Debug.LogError(e.ToString());
+                Engine.Guard(() => call(listener));
             }
         }
     }

@@ -135,7 +135,7 @@ namespace UnityEngine
             {
                 DestroyNow(go);
             }
-            behaviours.Clear();
+            behaviours.RemoveAll(mb => !mb);
             pendingDestroys.Clear();
             pendingScene = null;
             played.Clear();

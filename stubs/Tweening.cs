@@ -65,17 +65,9 @@ namespace DG.Tweening
         // A callback that throws is logged, and the tween system goes on.
         internal static void Fire(TweenCallback callback)
         {
-            if (callback == null)
+            if (callback != null)
             {
-                return;
-            }
-            try
-            {
-                callback();
-            }
-            catch (System.Exception e)
-            {
-                Debug.LogError(e.ToString());
+                Engine.Guard(() => callback());
             }
         }
 
