@@ -123,8 +123,6 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal bool alive = true;
         internal Sequence owner;
-        // Inside a sequence: played to its end in the current loop.
-        internal bool ended;
 
         internal Tween()
         {
@@ -179,17 +177,6 @@ namespace DG.Tweening
             alive = false;
             DOTween.Remove(this);
         }
-
-        // Inside a sequence, OnComplete fires each time the sequence plays the child to its end.
-        internal void MarkEnded(bool end)
-        {
-            bool fire = end && !ended && owner != null;
-            ended = end;
-            if (fire)
-            {
-                DOTween.Fire(onComplete);
-            }
-        }
     }
 
     public class Tweener : Tween
@@ -239,9 +226,7 @@ namespace DG.Tweening
                 started = true;
                 capture();
             }
-            bool end = t >= duration;
-            apply(end ? 1 : DOTween.Evaluate(ease, t / duration));
-            MarkEnded(end);
+            apply(t >= duration ? 1 : DOTween.Evaluate(ease, t / duration));
         }
 
         internal override void Rewind()
@@ -250,7 +235,6 @@ namespace DG.Tweening
             {
                 apply(0);
             }
-            ended = false;
         }
     }
 
@@ -260,8 +244,6 @@ namespace DG.Tweening
         int loops = 1;
         int loopsDone;
         float elapsed;
-        // Position (eased time) last played in this loop.
-        float position;
 
         internal Sequence()
         {
@@ -347,31 +329,16 @@ namespace DG.Tweening
         {
             float total = Duration;
             float p = t >= total ? total : DOTween.Evaluate(ease, t / total) * total;
-            var starts = new float[children.Count];
-            float start = 0;
-            for (int i = 0; i < children.Count; i++)
-            {
-                starts[i] = start;
-                start += children[i].Duration;
-            }
-            // An ease that turns back (a bounce) rewinds the children it has left, last first.
-            for (int i = children.Count - 1; i >= 0; i--)
-            {
-                if (p < starts[i] && starts[i] < position)
-                {
-                    children[i].Rewind();
-                }
-            }
             // Children whose turn has come, in order; each clamps at its own end.
-            for (int i = 0; i < children.Count; i++)
+            float start = 0;
+            foreach (Tween child in children)
             {
-                if (p >= starts[i])
+                if (p >= start)
                 {
-                    children[i].GoTo(System.MathF.Min(p - starts[i], children[i].Duration));
+                    child.GoTo(System.MathF.Min(p - start, child.Duration));
                 }
+                start += child.Duration;
             }
-            position = p;
-            MarkEnded(t >= total);
         }
 
         internal override void Rewind()
@@ -381,8 +348,6 @@ namespace DG.Tweening
                 children[i].Rewind();
             }
             elapsed = 0;
-            position = 0;
-            ended = false;
         }
     }
 

@@ -103,7 +103,7 @@ public class JobTests : Play
     {
         Levels(Solved, Solved, Level(3, 2));
         PlayCustom(2);
-        Do("tap OverReplayBtn");
+        Assert.Contains("sound: victory_sound", Do("tap OverReplayBtn"));
         Assert.Equal("LevelTitle \"LV2\"", Line("LevelTitle"));
         Do("tap OverContinueBtn");
         Assert.Equal("[ad playing: rewardedVideo]", Line("[ad"));
