@@ -51,7 +51,7 @@ public class AudioPlayer : MonoBehaviour
 
     /// <summary>
     /// Looks up the cache by name, then Resources/Audio/{name}. Loaded clips get a minimum gap
-    /// equal to their length, counted from the load time.
+    /// equal to their length, counted from their last positional play; a new clip has none yet.
     /// </summary>
     AudioItem GetAudio(string name)
     {
@@ -69,7 +69,7 @@ public class AudioPlayer : MonoBehaviour
             newClip.name = name;
             newClip.loop = false;
             newClip.clip = go;
-            newClip.lastTimePlayed = Time.time;
+            newClip.lastTimePlayed = float.NegativeInfinity;
             newClip.MinTimeBetweenCall = go.length;
             clips.Add(newClip);
 

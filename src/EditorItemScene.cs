@@ -238,15 +238,15 @@ public class EditorItemScene : MonoBehaviour
 
         EnterItem.sizeDelta=new Vector2(cellSize,cellSize);
 
-        // Odd widths keep EnterItem at x 0. Even widths shift it left by half of widthValue, not
-        // half of cellSize: width 8 gives -65.
+        // Odd widths keep EnterItem at x 0. Even widths shift it left by half a cell: width 8 and
+        // height 10 give -63.
         if (currentMapWidth % 2 == 1)
         {
             EnterItem.anchoredPosition = new Vector2(0, EnterItem.anchoredPosition.y);
         }
         else
         {
-            EnterItem.anchoredPosition = new Vector2(-(widthValue / 2), EnterItem.anchoredPosition.y);
+            EnterItem.anchoredPosition = new Vector2(-(cellSize / 2), EnterItem.anchoredPosition.y);
         }
 
 

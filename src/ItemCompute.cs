@@ -100,7 +100,7 @@ public class ItemCompute : MonoBehaviour
         }
         else
         {
-            GamePanel.It.EnterItem.anchoredPosition = new Vector2(-h / 2, GamePanel.It.EnterItem.anchoredPosition.y);
+            GamePanel.It.EnterItem.anchoredPosition = new Vector2(-smaller / 2, GamePanel.It.EnterItem.anchoredPosition.y);
         }
 
         //创建管道

@@ -164,7 +164,12 @@ public class ItemNew : MonoBehaviour, IPointerClickHandler, IEventSystemHandler,
     /// </summary>
     public void InitRotateCount(int _RotateCount)
     {
-        // Resets to the base orientation before applying the count, so values and the icon agree.
+        // Stops a running turn first, so that it can't end on top of the reset angle; then resets
+        // to the base orientation before applying the count, so values and the icon agree.
+        if (currentTween != null)
+        {
+            currentTween.Kill();
+        }
         ItemRotation = Quaternion.identity;
         rotateCount = 0;
         AddRotateCount(_RotateCount, false);
@@ -223,6 +228,8 @@ public class ItemNew : MonoBehaviour, IPointerClickHandler, IEventSystemHandler,
     {
         if (CanDrag)
         {
+            // A new drag starts with no target, so the one from the last drag is not swapped again.
+            DragChangeTarget = null;
             CG.alpha = 0.5f;
             GamePanel.It.SetDragItemTarget(this);
             Vector3 globalMousePos;

@@ -44,6 +44,11 @@ public class JobTests : Play
         Assert.Equal("Icon [pipe_1-sheet1] rot=270", Line("col=2，raw=0", 1));
         Assert.NotEqual(0, Cell(2, 1).ItemRotation.eulerAngles.z);
         Assert.Null(Line("GameOver"));
+        // On an even width the inlet sits over the left one of the two middle columns.
+        Levels(Solved, Level(8, 10, Pipe(0, 9, 5, 0)));
+        Do("tap PauseBtn", "tap PauseBackBtn", "wait 2", "tap ListBackBtn");
+        PlayCustom(2);
+        Assert.Equal(Cell(3, 0).transform.position.x, GamePanel.It.EnterItem.position.x);
     }
 
     [Fact]
@@ -81,6 +86,23 @@ public class JobTests : Play
         Assert.Equal("Icon [pipe_1-sheet0] rot=270", Line("col=2，raw=1", 1));
         Assert.Equal("Icon [pipe_2-sheet0]", Line("col=1，raw=3", 1));
         Assert.Null(Line("DragTip"));
+        // Dropped while the target is still turning, the target takes the new angle at once; a
+        // later flick onto no piece swaps nothing.
+        Levels(Solved, Level(3, 2, Pipe(0, 1, 1, 0, "d"), Pipe(2, 1, 1, 0, "rd"), Pipe(1, 1, 5, 0)).Replace("\"data\"", "\"shuffle\":true,\"data\""));
+        Do("tap PauseBtn", "tap PauseBackBtn", "wait 2", "tap ListBackBtn");
+        PlayCustom(2);
+        Vector2 a = Cell(0, 1).transform.position, b = Cell(2, 1).transform.position;
+        Engine.Press(b);
+        Engine.Release();
+        Engine.Press(a);
+        Engine.Move(b);
+        Engine.Release();
+        Engine.Press(a);
+        Engine.Move(a - new Vector2(0, 400));
+        Engine.Release();
+        Do("wait 1");
+        Assert.Equal("Icon [pipe_1-sheet0] rot=270", Line("col=0，raw=1", 1));
+        Assert.Equal("Icon [pipe_1-sheet0]", Line("col=2，raw=1", 1));
     }
 
     [Fact]
@@ -112,6 +134,12 @@ public class JobTests : Play
         Do("tap OverBackBtn", "wait 2");
         Assert.Null(Line("Board"));
         Assert.NotNull(Line("LevelList"));
+        // The panel of a scene that was left takes no part in a later ad.
+        Do("tap ListBackBtn");
+        PlayCustom(2);
+        Do("tap OverContinueBtn", "wait 2");
+        Assert.Equal("LevelTitle \"LV3\"", Line("LevelTitle"));
+        Assert.Null(Line("LevelList"));
     }
 
     [Fact]
@@ -207,10 +235,10 @@ public class JobTests : Play
         GlobalAudioPlayer.PlayMusic("music_ingame");
         Assert.Contains("sound: music_ingame volume 1 loop", Do("wait 0.05"));
         Assert.False(first);
-        // A clip's gap counts from its load, so the first call is inside it.
+        // The first call plays; a repeat inside the clip's length is dropped.
         GlobalAudioPlayer.PlaySFXAtPosition("pipe_move", Vector3.zero, GamePanel.It.transform);
-        Assert.Equal("", Do("wait 0.5"));
         GlobalAudioPlayer.PlaySFXAtPosition("pipe_move", Vector3.zero);
+        Assert.Equal("sound: pipe_move volume 1\n", Do("wait 0.5").Replace("\r", ""));
         GlobalAudioPlayer.PlaySFXAtPosition("pipe_move", Vector3.zero);
         Assert.Equal("sound: pipe_move volume 1\n", Do("wait 0.05").Replace("\r", ""));
     }

@@ -109,7 +109,7 @@ public class RuleTests : Play
     [Fact]
     public void PauseBackAfterAGameOverStaysOnTheList()
     {
-        Levels(Solved, Solved, Level(3, 2, Pipe(1, 1, 5, 0)));
+        Levels(Solved, Solved, Level(3, 2, Pipe(1, 1, 5, 0)), Solved);
         PlayCustom(2);
         Do("tap OverContinueBtn", "wait 2", "tap PauseBtn", "tap PauseBackBtn", "wait 2");
         Assert.Equal(3, GamePanel.It.currentLevel);
